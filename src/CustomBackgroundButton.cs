@@ -33,7 +33,7 @@ namespace FrameWatch
                 Filter = "png files (*.png)|*.png|jpg files (*.jpg)|*.jpg|jpeg files (*.jpeg)|*.jpeg",
                 RestoreDirectory = true
             };
-            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 ImageSelected(openFileDialog.FileName);
             }
