@@ -51,7 +51,7 @@ namespace UnityPlayer
         {
             if (displays == null || displays.Length == 0)
                 displays = new[] { "1280x720" };
-            UnityEngine.Screen.layout = displays.Select((display, i) => display.Split('x').Select(int.Parse).ToArray())
+            UnityEngine.Screen.layout = displays.Select(display => display.Split('x').Select(int.Parse).ToArray())
                 .Select((size, i) => new DisplayInfo { name = "Display " + (i + 1), width = size[0], height = size[1] }).ToList();
             UnityEngine.Screen.mainDisplay = 0;
             UnityEngine.Screen.width = UnityEngine.Screen.layout[0].width;
