@@ -26,7 +26,7 @@ namespace FrameWatch
             base.Open(parameters);
             root = GetComponent<UIDocument>().rootVisualElement;
             for (var playerIndex = 0; playerIndex < 2; playerIndex++)
-                InitPlayer(playerIndex, playerIndex == 0 ? "A" : "B");
+                InitPlayer(playerIndex, Side(playerIndex));
             root.Q<Button>("undo").clicked += OnUndoClicked;
             root.Q<Button>("nextFrame").clicked += () =>
             {
@@ -42,6 +42,9 @@ namespace FrameWatch
             UpdateColor();
             Refresh();
         }
+
+        // the letter that the player's elements are named with
+        private static string Side(int playerIndex) => playerIndex == 0 ? "A" : "B";
 
         private void InitPlayer(int playerIndex, string side)
         {
@@ -91,7 +94,7 @@ namespace FrameWatch
             var ballsDisplay = MonoSingleton<GameController>.Instance.CurrentSettings.UseBallInputMode ? DisplayStyle.Flex : DisplayStyle.None;
             for (var playerIndex = 0; playerIndex < 2; playerIndex++)
             {
-                var side = playerIndex == 0 ? "A" : "B";
+                var side = Side(playerIndex);
                 root.Q<Button>("name" + side).text = match.Players[playerIndex].Name;
                 root.Q<Button>("score" + side).text = match.CurrentFrame.GetScore(playerIndex).ToString();
                 root.Q<Label>("frames" + side).text = match.GetFramesWon(playerIndex).ToString();

@@ -28,8 +28,7 @@ namespace UnityEngine
                 obj.destroyed = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object =>
-            GameObject.all.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => GameObject.Active<T>().FirstOrDefault();
 
         // calls a private message method such as Awake, found on the type or its bases
         internal static void Send(object target, string message)
@@ -142,10 +141,12 @@ namespace UnityEngine
             all.Remove(this);
         }
 
+        internal static List<T> Active<T>() => all.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().ToList();
+
         // one frame of the player loop: Start before the first Update, then Update, then the coroutines
         internal static void Frame()
         {
-            var behaviours = all.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
+            var behaviours = Active<MonoBehaviour>();
             foreach (var behaviour in behaviours.Where(b => !b.started))
             {
                 behaviour.started = true;
@@ -159,7 +160,7 @@ namespace UnityEngine
 
         internal static void Quit()
         {
-            foreach (var behaviour in all.Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<MonoBehaviour>().ToList())
+            foreach (var behaviour in Active<MonoBehaviour>())
                 Send(behaviour, "OnApplicationQuit");
             foreach (var gameObject in all.ToList())
                 gameObject.DestroyAll();
