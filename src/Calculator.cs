@@ -13,7 +13,7 @@ namespace FrameWatch
         {
             get
             {
-                var result = string.IsNullOrEmpty(resultLabel.text) ? 0 : int.Parse(resultLabel.text);
+                int.TryParse(resultLabel.text, out var result);
                 if (!isFoul)
                 {
                     return result;

@@ -28,7 +28,7 @@ namespace FrameWatch
 
         void OnClick()
         {
-            var openFileDialog = new OpenFileDialog
+            using var openFileDialog = new OpenFileDialog
             {
                 Filter = "png files (*.png)|*.png|jpg files (*.jpg)|*.jpg|jpeg files (*.jpeg)|*.jpeg",
                 RestoreDirectory = true

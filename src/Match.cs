@@ -78,11 +78,13 @@ namespace FrameWatch
     [Serializable]
     public class Frame
     {
-        // returns the player index tha is winning this frame
+        // returns the player index tha is winning this frame, -1 on a tie
         public int Winner
         {
             get
             {
+                if (GetScore(0) == GetScore(1))
+                    return -1;
                 if (GetScore(0) <= GetScore(1))
                     return 1;
                 return 0;

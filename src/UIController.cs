@@ -114,7 +114,8 @@ namespace FrameWatch
 			{
 				var imageData = File.ReadAllBytes(filename);
 				var tex = new Texture2D(2, 2);
-				tex.LoadImage(imageData);
+				if (!tex.LoadImage(imageData))
+					return false;
 
 				tex.Compress(false);
 				customSprite = Sprite.Create(tex,
@@ -171,7 +172,7 @@ namespace FrameWatch
 				}
 
 				// update the image using the new image index
-				background.sprite = Resources.Load<Sprite>(string.Format("Backgrounds/background{0}", GameController.Instance.CurrentSettings.BackgroundImageIndex));
+				background.sprite = Resources.Load<Sprite>(string.Format("Backgrounds/background{0}", Math.Max(0, GameController.Instance.CurrentSettings.BackgroundImageIndex)));
 			}
 
 			backgroundAR.aspectRatio = (float)background.sprite.texture.width / (float)background.sprite.texture.height;

@@ -74,6 +74,10 @@ namespace FrameWatch.Tests
             Assert.StartsWith("background 1280x720 Landscape image 300x200", Screen);
             Restart();
             Assert.StartsWith("background 1280x720 Landscape image 300x200", Screen);
+            // a picture that no longer loads gives the standard background
+            File.WriteAllText(picture, "not a picture");
+            Restart();
+            Assert.StartsWith("background 1280x720 Landscape image 640x360", Screen);
         }
 
         // types into the dialog that the custom button opens, once it shows
