@@ -28,10 +28,10 @@ namespace FrameWatch
             isFoul = false;
             var root = GetComponent<UIDocument>().rootVisualElement;
             resultLabel = root.Q<Label>();
-            var parameters_ = (CalculatorPanelParams)parameters;
-            if (parameters_.Number > 0)
+            var calculatorParams = (CalculatorPanelParams)parameters;
+            if (calculatorParams.Number > 0)
             {
-                resultLabel.text = parameters_.Number.ToString();
+                resultLabel.text = calculatorParams.Number.ToString();
             }
             else
             {

@@ -198,11 +198,11 @@ namespace FrameWatch
 						if (!TopMostPanel.SupportedOrientations.HasFlag(currentOrientation))
 						{
 							// store the active panel and reopen it
-							var totalPanelName = TopMostPanel.name;
+							var topMostPanelName = TopMostPanel.name;
 							var parameters = TopMostPanel.Params;
-							ClosePanel(totalPanelName);
+							ClosePanel(topMostPanelName);
 
-							OpenPanel(totalPanelName, parameters);
+							OpenPanel(topMostPanelName, parameters);
 						}
 					}
 				}
