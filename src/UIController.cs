@@ -123,7 +123,7 @@ namespace FrameWatch
 					new Vector2(tex.width / 2f, tex.height / 2f));
 				background.sprite = customSprite;
 
-				backgroundAR.aspectRatio = (float)background.sprite.texture.width / (float)background.sprite.texture.height;
+				backgroundAR.aspectRatio = (float)background.sprite.texture.width / background.sprite.texture.height;
 				return true;
 			}
 			catch (UnauthorizedAccessException)
@@ -175,7 +175,7 @@ namespace FrameWatch
 				background.sprite = Resources.Load<Sprite>(string.Format("Backgrounds/background{0}", Math.Max(0, GameController.Instance.CurrentSettings.BackgroundImageIndex)));
 			}
 
-			backgroundAR.aspectRatio = (float)background.sprite.texture.width / (float)background.sprite.texture.height;
+			backgroundAR.aspectRatio = (float)background.sprite.texture.width / background.sprite.texture.height;
 
 			Resources.UnloadUnusedAssets();
 		}
@@ -305,14 +305,12 @@ namespace FrameWatch
 
 		public void DisplayMessage(string text, Action<DialogResult> answerHandler = null)
 		{
-			var dlqParameters = new MessagePanelParams() { AnswerHandler = answerHandler, Message = text };
-			OpenPanel(MessagePanel.Name, dlqParameters);
+			OpenPanel(MessagePanel.Name, new MessagePanelParams() { AnswerHandler = answerHandler, Message = text });
 		}
 
 		public void AskQuestion(string text, Action<DialogResult> answerHandler = null)
 		{
-			var dlqParameters = new MessagePanelParams() { AnswerHandler = answerHandler, Message = text, Type = MessageType.YesNoQuestion };
-			OpenPanel(MessagePanel.Name, dlqParameters);
+			OpenPanel(MessagePanel.Name, new MessagePanelParams() { AnswerHandler = answerHandler, Message = text, Type = MessageType.YesNoQuestion });
 		}
 
 		public void ClosePanel<T>()
