@@ -206,7 +206,7 @@ namespace FrameWatch
                     var colors = new Color32[textureHeight];
                     for (int V = 0; V < textureHeight; V++)
                     {
-                        colors[V] = Color.HSVToRGB(hsvColor.x, S / 100f, V / 100f);
+                        colors[V] = Color.HSVToRGB(hsvColor.x, (float)S / textureWidth, (float)V / textureHeight);
                     }
                     texture.SetPixels32(S, 0, 1, textureHeight, colors);
                 }
