@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.UIElements;
-using UnityEngine.Windows;
 
 namespace FrameWatch
 {

@@ -1,4 +1,4 @@
-// stands in for the Unity engine: UGUI components, Android permissions and the Windows namespace
+// stands in for the Unity engine: UGUI components and Android permissions
 using System.Collections.Generic;
 using System.Linq;
 
@@ -42,12 +42,5 @@ namespace UnityEngine.Android
     public static class Permission
     {
         public static bool HasUserAuthorizedPermission(string permission) => false;
-    }
-}
-
-namespace UnityEngine.Windows
-{
-    internal static class Namespace
-    {
     }
 }
